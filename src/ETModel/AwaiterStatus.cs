@@ -1,0 +1,13 @@
+namespace ETModel
+{
+    public enum AwaiterStatus
+    {
+        Pending,
+
+        Succeeded,
+
+        Faulted,
+
+        Canceled,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ETModel
+{
+    public enum ChannelType
+    {
+        Connect,
+        Accept,
+    }
+}

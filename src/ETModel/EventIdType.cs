@@ -1,0 +1,11 @@
+namespace ETModel
+{
+    public static class EventIdType
+    {
+        public const string ModelEventTest = "ModelEventTest";
+
+        public const string LoadingBegin = "LoadingBegin";
+
+        public const string LoadingFinish = "LoadingFinish";  
+    }
+}

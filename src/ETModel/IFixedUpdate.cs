@@ -1,0 +1,7 @@
+namespace ETModel
+{
+	public interface IFixedUpdate
+	{
+		void FixedUpdate();
+	}
+}

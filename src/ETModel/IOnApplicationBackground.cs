@@ -1,0 +1,7 @@
+namespace ETModel
+{
+	interface IOnApplicationBackground
+	{
+		void OnApplicationBackground();
+	}
+}

@@ -1,0 +1,7 @@
+namespace ETModel
+{
+	interface IOnApplicationForeground
+	{
+		void OnApplicationForeground();
+	}
+}

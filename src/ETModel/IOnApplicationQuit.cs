@@ -1,0 +1,7 @@
+namespace ETModel
+{
+	interface IOnApplicationQuit
+	{
+		void OnApplicationQuit();
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace ETModel
+{
+	internal interface IWellKnownStringEqualityComparer
+	{
+		IEqualityComparer GetRandomizedEqualityComparer();
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace ETModel
+{
+    public enum MonoReferenceType:byte
+    {
+        Object,
+
+        Image,
+
+        Text,
+
+        Button,
+
+        Toggle,
+
+        InputField,
+
+        Sprite,
+
+        TextAsset,
+
+        AudioClip,
+
+        SpriteAtlas,
+
+        RenderTexture,
+    }
+}
