@@ -6,7 +6,7 @@ namespace ETModel
     /// <summary>
     /// One loaded bundle with its reference count, which starts at 1 in Awake.
     /// </summary>
-    public class ABInfo : Object, IAwake<string, AssetBundle>
+    public class ABInfo : Component, IAwake<string, AssetBundle>
     {
         public string Name { get; private set; }
 

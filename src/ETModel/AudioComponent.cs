@@ -202,7 +202,7 @@ namespace ETModel
 		{
 			try
 			{
-				await AssetBundleComponent.Instance.LoadBundleAsync(abName);
+				await AssetBundleComponent.Instance.LoadBundleAsync(AssetBundleHelper.ToABExtension(abName));
 
 				var clip = AssetBundleComponent.Instance.GetAsset(AssetBundleHelper.ToABExtension(abName), audioName) as AudioClip;
 				if (clip != null)

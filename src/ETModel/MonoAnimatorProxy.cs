@@ -2,9 +2,6 @@ namespace ETModel
 {
     using UnityEngine;
 
-    public delegate void AnimationEvent_Effect();
-
-    public delegate void AnimationEvent_Sound();
     /// <summary>
     /// Animation events call these methods by name. Each one forwards to a delegate assigned in
     /// code, and an unassigned delegate is simply ignored.

@@ -4,7 +4,7 @@ namespace ETModel
 {
     public enum MonoReferenceType:byte
     {
-        Object,
+        GameObject,
 
         Image,
 

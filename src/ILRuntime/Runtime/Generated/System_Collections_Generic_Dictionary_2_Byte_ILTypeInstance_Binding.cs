@@ -5,7 +5,7 @@ using ILRuntime.CLR.Utils;
 
 namespace ILRuntime.Runtime.Generated
 {
-    class System_Collections_Generic_Dictionary_2_Byte_ILTypeInstance_Binding_Enumerator_Binding
+    unsafe class System_Collections_Generic_Dictionary_2_Byte_ILTypeInstance_Binding_Enumerator_Binding
     {
         public static void Register(ILRuntime.Runtime.Enviorment.AppDomain app)
         {
@@ -116,7 +116,7 @@ namespace ILRuntime.Runtime.Generated
 
 
     }
-    class System_Collections_Generic_Dictionary_2_Byte_ILTypeInstance_Binding_ValueCollection_Binding
+    unsafe class System_Collections_Generic_Dictionary_2_Byte_ILTypeInstance_Binding_ValueCollection_Binding
     {
         public static void Register(ILRuntime.Runtime.Enviorment.AppDomain app)
         {
@@ -150,7 +150,7 @@ namespace ILRuntime.Runtime.Generated
 
 
     }
-    class System_Collections_Generic_Dictionary_2_Byte_ILTypeInstance_Binding_ValueCollection_Binding_Enumerator_Binding
+    unsafe class System_Collections_Generic_Dictionary_2_Byte_ILTypeInstance_Binding_ValueCollection_Binding_Enumerator_Binding
     {
         public static void Register(ILRuntime.Runtime.Enviorment.AppDomain app)
         {

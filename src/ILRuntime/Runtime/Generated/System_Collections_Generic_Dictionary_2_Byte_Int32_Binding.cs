@@ -5,7 +5,7 @@ using ILRuntime.CLR.Utils;
 
 namespace ILRuntime.Runtime.Generated
 {
-    class System_Collections_Generic_Dictionary_2_Byte_Int32_Binding
+    unsafe class System_Collections_Generic_Dictionary_2_Byte_Int32_Binding
     {
         public static void Register(ILRuntime.Runtime.Enviorment.AppDomain app)
         {
