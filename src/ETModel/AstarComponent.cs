@@ -30,9 +30,9 @@ namespace ETModel
         {
             AssetBundleComponent.Instance.LoadBundle(AstarBundle);
             TextAsset textAsset = (TextAsset)AssetBundleComponent.Instance.GetAsset(AstarBundle, sceneName);
+            AstarNodeJosnData data = JsonHelper.FromJson<AstarNodeJosnData>(textAsset.text);
             AssetBundleComponent.Instance.UnloadBundle(AstarBundle, true);
 
-            AstarNodeJosnData data = JsonHelper.FromJson<AstarNodeJosnData>(textAsset.text);
             AstarNode[][] nodes = new AstarNode[data.width][];
             for (int x = 0; x < data.width; ++x)
             {

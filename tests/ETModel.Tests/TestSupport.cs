@@ -34,6 +34,9 @@ namespace ETModel.Tests
             Console.SetOut(TextWriter.Synchronized(this.output));
             Tick();
             Game.Scene.Dispose();
+            Game.Hotfix.Update = Game.Hotfix.FixedUpdate = Game.Hotfix.LateUpdate = null;
+            Game.Hotfix.OnApplicationBackground = Game.Hotfix.OnApplicationForeground = Game.Hotfix.OnApplicationQuit = null;
+            AssetBundleComponent.AssetBundleManifestObject = null;
             Game.System.AddTypes(DLLType.Model, typeof(Init).Assembly);
             Game.System.AddTypes(DLLType.Hotfix, typeof(TestEnv).Assembly);
         }
