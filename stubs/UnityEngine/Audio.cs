@@ -18,11 +18,6 @@ namespace UnityEngine
         // Seconds.
         public float length { get; }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
-        }
-
         // The length is the size of the "data" chunk over the byte rate of the "fmt " chunk.
         internal static AudioClip FromWav(string name, byte[] wav)
         {

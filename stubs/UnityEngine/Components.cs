@@ -72,7 +72,7 @@ namespace UnityEngine
             flags[name] = value;
         }
 
-        // Also reads a trigger: set by SetTrigger until ResetTrigger (no state machine consumes it here).
+        // Also reads a trigger: set by SetTrigger (no state machine consumes it here).
         public bool GetBool(string name)
         {
             return flags.TryGetValue(name, out bool value) && value;
@@ -81,11 +81,6 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             flags[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            flags[name] = false;
         }
     }
 }

@@ -18,6 +18,12 @@ namespace ETModel.Tests
                 .Append((name + ".prefab", TestEnv.Text("{\"components\":[{\"type\":\"ETModel.MonoReference\",\"fields\":{\"data\":[" + data + "]}}]}"))).ToArray());
         }
 
+        private static AudioClip Clip(string name, float seconds)
+        {
+            string path = TestEnv.Bundle(Path.Combine(Application.streamingAssetsPath, name + "-clip.unity3d"), (name + ".wav", TestEnv.Wav(seconds)));
+            return (AudioClip)AssetBundle.LoadFromFile(path).LoadAsset(name);
+        }
+
         private static AudioComponent StartAudio()
         {
             Game.Scene.AddComponent<AssetBundleComponent>();
@@ -123,7 +129,7 @@ namespace ETModel.Tests
                 GameObject go = new GameObject("Speaker");
                 go.SetActive(false);
                 AudioPlay play = go.AddComponent<AudioPlay>();
-                play.clip = AudioClip.Create("loop", 16000, 1, 8000, false);
+                play.clip = Clip("loop", 2);
                 play.waitTime = 0.5f;
                 go.SetActive(true);
                 TestEnv.Tick(30);
@@ -143,7 +149,7 @@ namespace ETModel.Tests
         {
             using (TestEnv env = new TestEnv())
             {
-                AudioClip a = AudioClip.Create("a", 800, 1, 8000, false), b = AudioClip.Create("b", 800, 1, 8000, false);
+                AudioClip a = Clip("a", 0.1f), b = Clip("b", 0.1f);
                 GameObject go = new GameObject("Background");
                 BackgroundAudioComponent music = go.AddComponent<BackgroundAudioComponent>();
                 BackgroundAudioComponent birds = go.AddComponent<BackgroundAudioComponent>();

@@ -138,8 +138,8 @@ namespace ETModel.Tests
             Assert.Equal("000", smiles());
             TestEnv.Tick(94);
             Assert.Equal("110", smiles());
-            animators[0].ResetTrigger("Smile");
-            animators[1].ResetTrigger("Smile");
+            animators[0].SetBool("Smile", false);
+            animators[1].SetBool("Smile", false);
             TestEnv.Tick(213);
             Assert.Equal("110", smiles());
             UnityEngine.Object.Destroy(root);
