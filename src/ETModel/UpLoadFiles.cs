@@ -61,7 +61,6 @@ namespace ETModel
             Log.DebugPurple("Generate Comparison File");
 
             remoteVersionConfig = null;
-
             //先获取远端版本文件
             string remoteVersionPath = GlobalConfigComponent.Instance.GlobalProto.GetUrl() + "StreamingAssets/Version.txt";
 
