@@ -66,6 +66,10 @@ namespace ETModel
 		public void StopPlay()
 		{
 			this.stop = true;
+			if (this.loop)
+			{
+				this.audioSource.Stop();
+			}
 		}
 
 		public void SetVolume(float val)

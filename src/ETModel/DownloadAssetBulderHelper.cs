@@ -36,8 +36,8 @@ namespace ETModel
                 return;
             }
 
-            // Any failure below is logged and swallowed. LoadingFinish and the manifest load are
-            // then skipped, and the caller's await still completes normally.
+            // A failure below is logged; LoadingFinish and the manifest load still run, so start-up
+            // goes on with the bundles already here.
             try
             {
                 using (BundleDownloaderComponent bundleDownloaderComponent = Game.Scene.AddComponent<BundleDownloaderComponent>())
@@ -58,6 +58,8 @@ namespace ETModel
             {
                 Log.Warning($"[AssetBundle] DownloadBundleAsync failed: {e}");
                 Debug.LogWarning("Download Error：" + e);
+                Game.System.Run("LoadingFinish");
+                LoadLocalStreamingAssetsManifest();
             }
         }
 

@@ -28,9 +28,8 @@ namespace ETModel
         // Update is called once per frame
         void Update()
         {
-            // This is a plain reference check that bypasses Unity's overloaded null comparison. It
-            // only stops when the field was never assigned.
-            if (!object.Equals(targetBack, null))
+            // Unity's null comparison: stops when the target is unassigned or destroyed.
+            if (targetBack != null)
             {
                 Vector3 curBackOffset = targetBack.transform.localPosition - lastBackPos;
                 Vector3 curBackRotate = targetBack.transform.localEulerAngles - lastBackRotation;

@@ -41,6 +41,7 @@ namespace ETModel
             // down. Registration order within this method does not matter, only that both exist.
             appdomain.DelegateManager.RegisterDelegateConvertor<UnityAction<bool>>(act => new UnityAction<bool>(arg => { ((Action<bool>) act)(arg); }));
             appdomain.DelegateManager.RegisterDelegateConvertor<UnityAction<string>>(act => new UnityAction<string>(arg => { ((Action<string>) act)(arg); }));
+            appdomain.DelegateManager.RegisterFunctionDelegate<ILTypeInstance, bool>();
             appdomain.DelegateManager.RegisterDelegateConvertor<System.Predicate<ILTypeInstance>>(act => new System.Predicate<ILTypeInstance>((obj) => ((Func<ILTypeInstance, bool>)act)(obj)));
             
             appdomain.DelegateManager.RegisterDelegateConvertor<UnityAction<float>>((act) => new UnityAction<float>((arg0) => { ((Action<float>)act)(arg0); }));

@@ -56,7 +56,7 @@ namespace ETModel
                 {
                     mGetMessageType = instance.Type.GetMethod("GetMessageType", 0);
                 }
-                return appdomain.Invoke(mGetMessageType, instance).GetType();
+                return (Type)appdomain.Invoke(mGetMessageType, instance);
             }
         }
     }

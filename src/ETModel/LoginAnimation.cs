@@ -13,7 +13,10 @@ namespace ETModel
         /// </summary>
         void Start()
         {
-            animator.Add(GetComponent<Animator>());
+            if (GetComponent<Animator>() != null)
+            {
+                animator.Add(GetComponent<Animator>());
+            }
 
             for (int i = 0; i < transform.childCount; i++)
             {

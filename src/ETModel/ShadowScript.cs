@@ -27,5 +27,9 @@ namespace ETModel
         {
             plane.GetComponent<Renderer>().material.mainTexture = mTex;
         }
+        void OnDestroy()
+        {
+            Destroy(mTex);
+        }
     }
 }

@@ -96,10 +96,10 @@ namespace ETModel
             long totalSize = 0;
 
             //复制改变的资源到输出目录
-            foreach (var fileInfo in remoteVersionConfig.FileInfoDict.Values)
+            foreach (var fileInfo in streamingVersionConfig.FileInfoDict.Values)
             {
                 string localMD5 = GetBundleMD5(streamingVersionConfig, fileInfo.File);
-                if (fileInfo.MD5 == localMD5)
+                if (remoteVersionConfig.FileInfoDict.TryGetValue(fileInfo.File, out FileVersionInfo remoteInfo) && remoteInfo.MD5 == localMD5)
                 {
                     continue;
                 }
@@ -148,7 +148,7 @@ namespace ETModel
             }
             catch (Exception ex)
             {
-                Console.WriteLine("An Error Occurred：" + ex.Message);
+                Debug.LogError("An Error Occurred：" + ex.Message);
             }
         }
 

@@ -109,6 +109,7 @@ namespace ILRuntime.Runtime.Enviorment
         public void RegisterMethodDelegate<T1, T2>() => methodDelegates.Add(typeof(Action<T1, T2>));
         public void RegisterMethodDelegate<T1, T2, T3>() => methodDelegates.Add(typeof(Action<T1, T2, T3>));
         public void RegisterFunctionDelegate<TResult>() => functionDelegates.Add(typeof(Func<TResult>));
+        public void RegisterFunctionDelegate<T1, TResult>() => functionDelegates.Add(typeof(Func<T1, TResult>));
         public void RegisterFunctionDelegate<T1, T2, TResult>() => functionDelegates.Add(typeof(Func<T1, T2, TResult>));
         public void RegisterDelegateConvertor<T>(Func<Delegate, Delegate> action) => convertors[typeof(T)] = action;
     }

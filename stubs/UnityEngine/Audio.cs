@@ -82,6 +82,15 @@ namespace UnityEngine
             Report(gameObject.name, "Play", clip, volume);
         }
 
+        public void Stop()
+        {
+            if (playing != null)
+            {
+                Report(gameObject.name, "Stop", playing, volume);
+                playing = null;
+            }
+        }
+
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
             if (clip != null)

@@ -173,7 +173,9 @@ namespace ETModel.Tests
                 TestEnv.Tick(150);
                 Assert.Contains("[Audio] BackgroundAudioSource: PlayOneShot a 1", Plays(env));
                 Assert.Contains("[Audio] BackgroundAudioSource: PlayOneShot b 1", Plays(env));
+                music.StopPlay();
                 birds.StopPlay();
+                Assert.Equal("[Audio] BackgroundAudioSource: Stop a 1", Plays(env).Last());
                 int count = Plays(env).Length;
                 TestEnv.Tick(30);
                 Assert.Equal(count, Plays(env).Length);

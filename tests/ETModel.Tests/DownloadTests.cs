@@ -134,6 +134,7 @@ namespace ETModel.Tests
             using (TestEnv env = new TestEnv())
             {
                 WriteVersion(env.ServerFolder, ("gone.unity3d", "0123", 0));
+                TestEnv.Bundle(Path.Combine(Application.streamingAssetsPath, "StreamingAssets"), ("AssetBundleManifest", TestEnv.Text("{\"a.unity3d\":[\"b.unity3d\"]}")));
                 env.WriteGlobalProto(env.ServerUrl);
                 Game.Scene.AddComponent<AssetBundleComponent>();
                 Game.Scene.AddComponent<GlobalConfigComponent>();
@@ -143,7 +144,8 @@ namespace ETModel.Tests
                 Assert.Equal(3, Count(env.Output, $"[WebRequest] GET url={url}"));
                 Assert.Contains($"[Warning] [AssetBundle] DownloadBundleAsync failed: System.Exception: [WebRequest] FAILED url={url} responseCode=0 error=Cannot connect to destination host", env.Output);
                 Assert.Contains("[Event] LoadingBegin", env.Output);
-                Assert.DoesNotContain("[Event] LoadingFinish", env.Output);
+                Assert.True(env.Output.IndexOf("DownloadBundleAsync failed") < env.Output.IndexOf("[Event] LoadingFinish"));
+                Assert.Equal(new[] { "b.unity3d" }, AssetBundleComponent.AssetBundleManifestObject.GetAllDependencies("a.unity3d"));
                 Assert.False(File.Exists(PathHelper.AppHotfixResPath + "gone.unity3d"));
 
                 GlobalConfigComponent.Instance.GlobalProto.AssetBundleServerUrl = "http://127.0.0.1:1/";

@@ -54,6 +54,7 @@ namespace ETModel.Tests
 
             Assert.True(new HashSet<Type> { typeof(IMHandler), typeof(IDisposable), typeof(Google.Protobuf.IMessage) }.SetEquals(domain.CrossBindingAdaptors.Keys));
             Assert.Contains(typeof(Action<List<AstarNode>>), domain.DelegateManager.MethodDelegates);
+            Assert.Contains(typeof(Func<ILTypeInstance, bool>), domain.DelegateManager.FunctionDelegates);
             List<AstarNode> found = null;
             Action<List<AstarNode>> callback = nodes => found = nodes;
             ((AstarFindCallback)domain.DelegateManager.DelegateConvertors[typeof(AstarFindCallback)](callback))(new List<AstarNode>());

@@ -23,8 +23,11 @@ namespace ETModel.Tests
 
             Assert.True(go.transform.localPosition == new Vector3(7, 5, 5));
             Assert.True(go.transform.localEulerAngles == new Vector3(0, 20, 0));
-            UnityEngine.Object.Destroy(go);
             UnityEngine.Object.Destroy(back);
+            back.transform.localPosition = new Vector3(9, 0, 0);
+            TestEnv.Tick();
+            Assert.True(go.transform.localPosition == new Vector3(7, 5, 5));
+            UnityEngine.Object.Destroy(go);
         }
 
         private static GameObject Follower(AnimatorControllerParameterType type, GameObject target, out Animator animator)

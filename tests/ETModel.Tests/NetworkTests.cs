@@ -24,6 +24,11 @@ namespace ETModel.Tests
             this.Session = session;
             ++this.Count;
         }
+
+        public Type GetMessageType()
+        {
+            return typeof(Login_GetEmailCode_Response_1);
+        }
     }
 
     public class NetworkTests
@@ -79,8 +84,9 @@ namespace ETModel.Tests
                 MessageDispatherComponent dispatcher = Game.Scene.AddComponent<MessageDispatherComponent>();
                 NetworkTestsHotHandler hot = new NetworkTestsHotHandler();
                 ILTypeInstance instance = new ILTypeInstance(new ILType(typeof(NetworkTestsHotHandler)), hot);
-                dispatcher.RegisterHandler(OuterOpcode.Login_GetEmailCode_Response_1,
-                    (IMHandler)new IMHandlerAdapter().CreateCLRInstance(new AppDomain(), instance));
+                IMHandler adaptor = (IMHandler)new IMHandlerAdapter().CreateCLRInstance(new AppDomain(), instance);
+                Assert.Equal(typeof(Login_GetEmailCode_Response_1), adaptor.GetMessageType());
+                dispatcher.RegisterHandler(OuterOpcode.Login_GetEmailCode_Response_1, adaptor);
 
                 Session session = network.Create("127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
                 using (TcpClient server = listener.AcceptTcpClient())

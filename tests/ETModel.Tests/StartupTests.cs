@@ -44,6 +44,7 @@ namespace ETModel.Tests
                 Assert.Equal("127.0.0.1:10002", GlobalConfigComponent.Instance.GlobalProto.Address);
                 Assert.True(File.Exists(Path.Combine(PathHelper.AppHotfixResPath, "code.unity3d")));
                 Assert.Contains("Hot Update Completed", env.Output);
+                Assert.NotNull(AssetBundleComponent.AssetBundleManifestObject);
 
                 CountingComponent counting = Game.Scene.AddComponent<CountingComponent>();
                 TimerComponent timers = Game.Scene.GetComponent<TimerComponent>();
@@ -72,7 +73,7 @@ namespace ETModel.Tests
                 TestEnv.TickUntil(() => env.Output.Contains("Init:"));
 
                 Assert.Contains("DownloadBundleAsync failed", env.Output);
-                Assert.Contains("[Warning] Init:System.IO.FileNotFoundException: assets bundle not found: code.unity3d", env.Output);
+                Assert.Contains("[Warning] Init:System.IO.FileNotFoundException: assets bundle not found: StreamingAssets", env.Output);
                 CountingComponent counting = Game.Scene.AddComponent<CountingComponent>();
                 TestEnv.Tick();
                 Assert.Equal(1, counting.Updates);

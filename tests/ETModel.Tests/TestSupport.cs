@@ -52,9 +52,10 @@ namespace ETModel.Tests
                 "{\"AssetBundleServerUrl\":\"" + bundleServerUrl + "\",\"Address\":\"127.0.0.1:10002\"}");
         }
 
-        /// <summary>Packs tests/ETHotfix into code.unity3d and lists it in the server's Version.txt.</summary>
+        /// <summary>Packs tests/ETHotfix into code.unity3d and lists it in the server's Version.txt; ships an empty manifest.</summary>
         public void ServeHotfix()
         {
+            TestEnv.Bundle(Path.Combine(Application.streamingAssetsPath, "StreamingAssets"), ("AssetBundleManifest", TestEnv.Text("{}")));
             string bundle = TestEnv.Bundle(Path.Combine(this.ServerFolder, "code.unity3d"),
                 ("Hotfix.dll.bytes", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "ETHotfix.dll"))));
             File.WriteAllText(Path.Combine(this.ServerFolder, "Version.txt"),

@@ -31,7 +31,7 @@ namespace ETModel.Tests
             return PythonServer.Start(OssServer(), "PORT", Path.Combine(env.Root, "Oss"));
         }
 
-        /// <summary>Release/PC/StreamingAssets holds a changed a.unity3d and an unchanged b.unity3d; c.unity3d is only in its Version.txt.</summary>
+        /// <summary>Release/PC/StreamingAssets holds a changed a.unity3d, an unchanged b.unity3d and a new d.unity3d; c.unity3d is only in its Version.txt.</summary>
         private static UpLoadFiles Tool(TestEnv env, int ossPort)
         {
             Application.dataPath = Directory.CreateDirectory(Path.Combine(env.Root, "Client", "Assets", "Resources")).Parent.FullName;
@@ -40,7 +40,8 @@ namespace ETModel.Tests
             string source = Directory.CreateDirectory(Path.Combine(env.Root, "Release", "PC", "StreamingAssets")).FullName;
             File.WriteAllText(Path.Combine(source, "a.unity3d"), "new a");
             File.WriteAllText(Path.Combine(source, "b.unity3d"), "b");
-            DownloadTests.WriteVersion(source, ("c.unity3d", "c-md5", 1));
+            File.WriteAllText(Path.Combine(source, "d.unity3d"), "d");
+            DownloadTests.WriteVersion(source, ("a.unity3d", "", 5), ("b.unity3d", "", 1), ("c.unity3d", "c-md5", 1), ("d.unity3d", "", 1));
             DownloadTests.WriteVersion(env.ServerFolder, ("a.unity3d", "old-md5", 2048),
                 ("b.unity3d", MD5Helper.CalculateFileMD5(Path.Combine(source, "b.unity3d")), 1), ("c.unity3d", "c-md5", 1));
             File.WriteAllText(Directory.CreateDirectory(Path.Combine(env.Root, "Release", "PC", "UpdateResources")).FullName + "/stale.txt", "old");
@@ -72,13 +73,14 @@ namespace ETModel.Tests
 
                 tool.StartUp();
                 TestEnv.TickUntil(() => env.Output.Contains("Modified Resources"));
-                Assert.Equal(new[] { "a.unity3d" }, Directory.GetFiles(tool.destinationFolderPath).Select(Path.GetFileName));
-                Assert.Contains("Modified Resources：2.00KB", env.Output);
+                Assert.Equal(new[] { "a.unity3d", "d.unity3d" }, Directory.GetFiles(tool.destinationFolderPath).Select(Path.GetFileName).OrderBy(f => f));
+                Assert.Contains("Modified Resources：6B", env.Output);
 
                 tool.Start2Oss();
                 Assert.Equal("new a", File.ReadAllText(Stored(env, "a.unity3d")));
                 Assert.Contains("[Log] File uploaded successfully: Game/PC/a.unity3d", env.Output);
-                Assert.Contains("Resource Upload Completed:5B", env.Output);
+                Assert.Equal("d", File.ReadAllText(Stored(env, "d.unity3d")));
+                Assert.Contains("Resource Upload Completed:6B", env.Output);
                 UnityEngine.Object.Destroy(tool.gameObject);
             }
         }
