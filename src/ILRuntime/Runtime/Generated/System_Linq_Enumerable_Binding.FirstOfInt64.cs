@@ -1,4 +1,4 @@
-// The other part of the generated binding (missing from the first commit).
+// Redirection of Enumerable.First over longs.
 using System.Collections.Generic;
 using System.Linq;
 using ILRuntime.CLR.Method;

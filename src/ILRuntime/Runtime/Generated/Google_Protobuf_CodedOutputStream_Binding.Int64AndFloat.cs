@@ -1,4 +1,4 @@
-// The other part of the generated binding (missing from the first commit).
+// Redirections of CodedOutputStream.WriteInt64, ComputeInt64Size and WriteFloat.
 using System;
 using System.Collections.Generic;
 using Google.Protobuf;

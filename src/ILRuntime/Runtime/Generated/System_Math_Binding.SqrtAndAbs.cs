@@ -1,4 +1,4 @@
-// The other part of the generated binding (missing from the first commit).
+// Redirections of Math.Sqrt(double) and Math.Abs(float).
 using System;
 using System.Collections.Generic;
 using ILRuntime.CLR.Method;
