@@ -30,7 +30,7 @@ namespace ETModel
         {
             AssetBundleComponent.Instance.LoadBundle(AstarBundle);
             TextAsset textAsset = (TextAsset)AssetBundleComponent.Instance.GetAsset(AstarBundle, sceneName);
-            AstarNodeJosnData data = JsonHelper.FromJson<AstarNodeJosnData>(textAsset.text);
+            AstarNodeJsonData data = JsonHelper.FromJson<AstarNodeJsonData>(textAsset.text);
             AssetBundleComponent.Instance.UnloadBundle(AstarBundle, true);
 
             AstarNode[][] nodes = new AstarNode[data.width][];
@@ -44,7 +44,7 @@ namespace ETModel
             }
 
             this.sceneInfoSize = data.SceneInfoSize;
-            this.sceneData = new AstarSceneData { SceneName = sceneName, Width = data.width, Hieght = data.height, Nodes = nodes };
+            this.sceneData = new AstarSceneData { SceneName = sceneName, Width = data.width, Height = data.height, Nodes = nodes };
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace ETModel
         /// </summary>
         public AstarNode GetNode(int x, int z)
         {
-            if (x < 0 || z < 0 || x >= this.sceneData.Width || z >= this.sceneData.Hieght)
+            if (x < 0 || z < 0 || x >= this.sceneData.Width || z >= this.sceneData.Height)
             {
                 return null;
             }

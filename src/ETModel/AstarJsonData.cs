@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ETModel
 {
-	public class AstarNodeJosnData
+	public class AstarNodeJsonData
 	{
 		public int width { get; set; }
 		public int height { get; set; }
@@ -12,13 +12,13 @@ namespace ETModel
 	}
 
 	/// <summary>
-	/// Hieght pairs with Width; Nodes is a jagged array, so each row may have its own length.
+	/// Nodes is a jagged array, so each row may have its own length.
 	/// </summary>
 	public class AstarSceneData
 	{
 		public string SceneName { get; set; }
 		public int Width { get; set; }
-		public int Hieght { get; set; }
+		public int Height { get; set; }
 		public AstarNode[][] Nodes { get; set; }
 	}
 
