@@ -14,7 +14,7 @@ namespace ETModel
 
         public async ETTask StartAsync()
         {
-            string remoteUrl = DownloadAssetBulderHelper.BuildRemoteStreamingAssetsUrl("Version.txt");
+            string remoteUrl = DownloadAssetBuilderHelper.BuildRemoteStreamingAssetsUrl("Version.txt");
             VersionConfig remoteVersionConfig = JsonHelper.FromJson<VersionConfig>(System.Text.Encoding.UTF8.GetString(await GetAsync(remoteUrl)));
 
             VersionConfig streamingVersionConfig = null;
@@ -26,7 +26,7 @@ namespace ETModel
 
             foreach (FileVersionInfo fileVersionInfo in remoteVersionConfig.FileInfoDict.Values)
             {
-                if (fileVersionInfo.MD5 == DownloadAssetBulderHelper.GetBundleMD5(streamingVersionConfig, fileVersionInfo.File))
+                if (fileVersionInfo.MD5 == DownloadAssetBuilderHelper.GetBundleMD5(streamingVersionConfig, fileVersionInfo.File))
                 {
                     continue;
                 }
@@ -40,7 +40,7 @@ namespace ETModel
             while (this.bundles.Count > 0)
             {
                 string fileName = this.bundles.Dequeue();
-                byte[] data = await GetAsync(DownloadAssetBulderHelper.BuildRemoteStreamingAssetsUrl(fileName));
+                byte[] data = await GetAsync(DownloadAssetBuilderHelper.BuildRemoteStreamingAssetsUrl(fileName));
                 File.WriteAllBytes(Path.Combine(PathHelper.AppHotfixResPath, fileName), data);
             }
         }

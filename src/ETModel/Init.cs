@@ -62,7 +62,7 @@ namespace ETModel
                 
                 // AstarComponent and the hotfix assembly are set up only after the bundle download
                 // completes.
-                await DownloadAssetBulderHelper.DownloadBundleAsync();
+                await DownloadAssetBuilderHelper.DownloadBundleAsync();
 
                 Game.Scene.AddComponent<AstarComponent>();
                 

@@ -87,7 +87,7 @@ namespace ETModel.Tests
 
         private static void Download()
         {
-            Task task = DownloadAssetBulderHelper.DownloadBundleAsync();
+            Task task = DownloadAssetBuilderHelper.DownloadBundleAsync();
             TestEnv.TickUntil(() => task.IsCompleted);
             Assert.True(task.IsCompletedSuccessfully);
         }
@@ -167,7 +167,7 @@ namespace ETModel.Tests
                 TestEnv.Bundle(Path.Combine(local, "common.unity3d"), ("font.txt", TestEnv.Text("font")));
                 TestEnv.Bundle(Path.Combine(local, "broken.unity3d"), ("x.txt", TestEnv.Text("x")));
                 AssetBundleComponent bundles = Game.Scene.AddComponent<AssetBundleComponent>();
-                DownloadAssetBulderHelper.LoadLocalStreamingAssetsManifest();
+                DownloadAssetBuilderHelper.LoadLocalStreamingAssetsManifest();
 
                 ETTask loading = bundles.LoadBundleAsync("ui.unity3d");
                 TestEnv.TickUntil(() => loading.IsCompleted);
@@ -197,7 +197,7 @@ namespace ETModel.Tests
         public void RemoteUrlWithoutConfigIsTheFileNameAndResetErrorsAreRecognised()
         {
             GlobalConfigComponent.Instance = null;
-            Assert.Equal("Version.txt", DownloadAssetBulderHelper.BuildRemoteStreamingAssetsUrl("Version.txt"));
+            Assert.Equal("Version.txt", DownloadAssetBuilderHelper.BuildRemoteStreamingAssetsUrl("Version.txt"));
 
             Assert.True(UnityWebRequestHelper.IsConnectionResetError("curl ERROR 56: x"));
             Assert.True(UnityWebRequestHelper.IsConnectionResetError("The Connection Was Reset"));

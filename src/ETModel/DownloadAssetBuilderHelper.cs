@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 
 namespace ETModel
 {
-    public static class DownloadAssetBulderHelper
+    public static class DownloadAssetBuilderHelper
     {
         public static string BuildRemoteStreamingAssetsUrl(string fileName)
         {
