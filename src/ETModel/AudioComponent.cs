@@ -21,7 +21,7 @@ namespace ETModel
 		/// </summary>
 		private AudioSource _SgAudioSource;
 
-		private MonoReference sceneAudioRefernce;
+		private MonoReference sceneAudioReference;
 		private MonoReference skillAudioReference;
 
 		/// <summary>
@@ -69,16 +69,16 @@ namespace ETModel
 
 		public void LoadSceneAudioReference(string assetbundleName, string assetName)
 		{
-			if (sceneAudioRefernce != null)
+			if (sceneAudioReference != null)
 			{
 				// The old bundle name is rebuilt from the prefab's object name, so that name must
 				// match its bundle name.
-				AssetBundleComponent.Instance.UnloadBundle(AssetBundleHelper.ToABExtension(sceneAudioRefernce.gameObject.name), true);
-				this.sceneAudioRefernce = null;
+				AssetBundleComponent.Instance.UnloadBundle(AssetBundleHelper.ToABExtension(sceneAudioReference.gameObject.name), true);
+				this.sceneAudioReference = null;
 			}
 			AssetBundleComponent.Instance.LoadBundle(assetbundleName);
 			GameObject preb = AssetBundleComponent.Instance.GetAsset(assetbundleName, assetName) as GameObject;
-			sceneAudioRefernce = UnityEngineExtend.GetMonoReference(preb);
+			sceneAudioReference = UnityEngineExtend.GetMonoReference(preb);
 		}
 		
 		/// <summary>
@@ -125,12 +125,12 @@ namespace ETModel
 		/// </summary>
 		public void PlaySG(string clipName)
 		{
-			if (sceneAudioRefernce == null)
+			if (sceneAudioReference == null)
 			{
 				return;
 			}
 
-			var clip = this.sceneAudioRefernce.GetAudioClip(clipName);
+			var clip = this.sceneAudioReference.GetAudioClip(clipName);
 
 			if (clip != null)
 			{
@@ -141,12 +141,12 @@ namespace ETModel
 
 		public void PlaySG(string clipName, Vector3 point)
 		{
-			if (sceneAudioRefernce == null)
+			if (sceneAudioReference == null)
 			{
 				return;
 			}
 
-			var clip = this.sceneAudioRefernce.GetAudioClip(clipName);
+			var clip = this.sceneAudioReference.GetAudioClip(clipName);
 
 			if (clip != null)
 			{
@@ -158,11 +158,11 @@ namespace ETModel
 
 		public void PlayBG(string clipName)
 		{
-			if (sceneAudioRefernce == null)
+			if (sceneAudioReference == null)
 			{
 				return;
 			}
-			var clip = this.sceneAudioRefernce.GetAudioClip(clipName);
+			var clip = this.sceneAudioReference.GetAudioClip(clipName);
 			if (clip != null)
 			{
 				// Replaces any current music; the loop flag set in Awake repeats it.

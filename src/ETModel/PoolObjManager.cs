@@ -6,13 +6,13 @@ namespace ETModel
 {
     public static class PoolObjExtend
     {
-        private const int destoryTime =  10000;
-        private const int destoryMaxTime =  20000;
+        private const int destroyTime =  10000;
+        private const int destroyMaxTime =  20000;
         /// <summary>
         /// Keyed by instance ID to the pending destroy timer. An entry means the object sits in a
         /// pool awaiting timeout.
         /// </summary>
-        static Dictionary<int, long> destoryTimerDic = new Dictionary<int, long>();
+        static Dictionary<int, long> destroyTimerDic = new Dictionary<int, long>();
 
 
         /// <summary>
@@ -22,18 +22,18 @@ namespace ETModel
         {
             var instanceId = self.GetInstanceID();
             // Objects with no pending timer are left alone.
-            if (!destoryTimerDic.ContainsKey(instanceId)) return;
-            var timerId = destoryTimerDic[instanceId];
+            if (!destroyTimerDic.ContainsKey(instanceId)) return;
+            var timerId = destroyTimerDic[instanceId];
             TimerComponent.Instance.RemoveTimer(timerId);
-            destoryTimerDic.Remove(instanceId);
+            destroyTimerDic.Remove(instanceId);
         }
 
         public static void UnUsing(this GameObject self)
         {
-            self.UnUsingTime(destoryTime);
+            self.UnUsingTime(destroyTime);
         }
 
-        public static void UnUsingTime(this GameObject self,int desTime= destoryMaxTime)
+        public static void UnUsingTime(this GameObject self,int desTime= destroyMaxTime)
         {
             var instanceId = self.GetInstanceID();
             var obj = self;
@@ -41,7 +41,7 @@ namespace ETModel
             {
                 UnLoad(obj);
             });
-            destoryTimerDic[instanceId]= timer.Id;
+            destroyTimerDic[instanceId]= timer.Id;
         }
 
         public static void UnLoad(UnityEngine.GameObject desobj)
@@ -49,8 +49,8 @@ namespace ETModel
             var instanceId = desobj.GetInstanceID();
             // A missing entry makes this a no-op, so the object is destroyed only if it was not
             // taken back first.
-            if (!destoryTimerDic.ContainsKey(instanceId)) return;
-            destoryTimerDic.Remove(instanceId);
+            if (!destroyTimerDic.ContainsKey(instanceId)) return;
+            destroyTimerDic.Remove(instanceId);
             ResourcesComponent.Instance.DestoryGameObject(desobj, instanceId);
         }
     }
@@ -84,7 +84,7 @@ namespace ETModel
             return obj;
         }
 
-        public void Realese(int id)
+        public void Release(int id)
         {
             if (PoolList.ContainsKey(id))
             {

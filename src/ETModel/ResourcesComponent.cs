@@ -31,7 +31,7 @@ namespace ETModel
         {
             if (this.pools.TryGetValue(go.name, out PoolData pool))
             {
-                pool.Realese(instanceId);
+                pool.Release(instanceId);
             }
             Object.Destroy(go);
         }

@@ -14,7 +14,7 @@ namespace ETModel
         public RectTransform Knob;
         public float offset;
         private Vector2 PointPosition;
-        private Vector2 lostPosition;
+        private Vector2 lastPosition;
         private Camera m_Camera;
         private bool bIsEnabled;
 
@@ -58,9 +58,9 @@ namespace ETModel
 
             // Broadcasts only when the direction changes. The value is always a unit vector, so
             // how far the knob is pushed is not reported.
-            if (lostPosition != PointPosition)
+            if (lastPosition != PointPosition)
             {
-                lostPosition = PointPosition;
+                lastPosition = PointPosition;
                 Game.EventManager.BroadcastEvent("UI_JOYSTICK_VALUE",new Vector2(PointPosition.x,PointPosition.y));
             } 
         }

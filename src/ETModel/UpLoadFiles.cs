@@ -155,18 +155,18 @@ namespace ETModel
         public void Start2Oss()
         {
             Debug.Log("Start Uploading");
-            var confg = new ClientConfiguration();
+            var config = new ClientConfiguration();
 
-            var client = new OssClient(endpoint, accessKeyId, accessKeySecret, confg);
+            var client = new OssClient(endpoint, accessKeyId, accessKeySecret, config);
 
-            long zongcout = 0;
+            long totalSize = 0;
 
             foreach (var item in Directory.GetFiles(destinationFolderPath))
             {
                 var key = ossDirectory + "/" + Path.GetFileName(item);
                 using (var fs = new FileStream(item, FileMode.Open))
                 {
-                    zongcout += fs.Length;
+                    totalSize += fs.Length;
                     var putObjectRequest = new PutObjectRequest(bucketName, key, fs);
 
                     try
@@ -185,7 +185,7 @@ namespace ETModel
                 }
             }
 
-            Log.DebugGreen("Resource Upload Completed:" + TextFromBytesSize(zongcout));
+            Log.DebugGreen("Resource Upload Completed:" + TextFromBytesSize(totalSize));
         }
 
         public static string TextFromBytesSize(long size_num)
