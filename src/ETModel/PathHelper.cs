@@ -11,9 +11,7 @@ namespace ETModel
 				string projectPath = Application.productName;
 				// Resolves to persistentDataPath/PC/<productName>/ with a trailing slash, so
 				// callers append file names directly.
-				string appPath = Application.streamingAssetsPath;
-				string location = Application.persistentDataPath + "/PC/" + projectPath + "/";
-	            return location;
+				return Application.persistentDataPath + "/PC/" + projectPath + "/";
 	        }
         }
         public static string AppResPath4Web

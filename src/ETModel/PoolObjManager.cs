@@ -36,10 +36,9 @@ namespace ETModel
         public static void UnUsingTime(this GameObject self,int desTime= destroyMaxTime)
         {
             var instanceId = self.GetInstanceID();
-            var obj = self;
             var timer = TimerComponent.Instance.RegisterTimeCallback(desTime, () =>
             {
-                UnLoad(obj);
+                UnLoad(self);
             });
             destroyTimerDic[instanceId]= timer.Id;
         }

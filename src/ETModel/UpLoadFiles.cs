@@ -188,22 +188,21 @@ namespace ETModel
             Log.DebugGreen("Resource Upload Completed:" + TextFromBytesSize(totalSize));
         }
 
-        public static string TextFromBytesSize(long size_num)
+        public static string TextFromBytesSize(long size)
         {
-            var size_num_long = size_num;
-            if (size_num_long < 1024) return size_num_long.ToString() + "B";
-            else if (size_num_long / 1024 < 1024) return string.Format("{0:F2}KB", size_num_long / 1024f);
+            if (size < 1024) return size.ToString() + "B";
+            else if (size / 1024 < 1024) return string.Format("{0:F2}KB", size / 1024f);
             else
             {
-                size_num_long = size_num_long / 1024;
+                size = size / 1024;
             }
 
-            if (size_num_long / 1024 < 1024) return string.Format("{0:F2}MB", size_num_long / 1024f);
+            if (size / 1024 < 1024) return string.Format("{0:F2}MB", size / 1024f);
             else
             {
-                size_num_long = size_num_long / 1024;
+                size = size / 1024;
             }
-            return string.Format("{0:F2}G", size_num_long / 1024f);
+            return string.Format("{0:F2}G", size / 1024f);
         }
     }
 }
