@@ -34,7 +34,7 @@ namespace ETModel
             appdomain.DelegateManager.RegisterMethodDelegate<List<AstarNode>>();
             // A convertor turns the interpreter's generic Action/Func into the specific delegate
             // type. It relies on a matching Action/Func signature being registered as well, as at
-            // line 215 for List<AstarNode>.
+            // the line above for List<AstarNode>.
             appdomain.DelegateManager.RegisterDelegateConvertor<AstarFindCallback>(act => new AstarFindCallback(nodes => { ((Action<List<AstarNode>>)act)(nodes); }));
             appdomain.DelegateManager.RegisterMethodDelegate<AstarNode>();
             // The Action<bool> cast needs RegisterMethodDelegate<bool>, which appears further
